@@ -1,0 +1,21 @@
+using System.Windows.Forms;
+
+namespace Alleza.Tool
+{
+	public class AstControlManager
+	{
+		public static void SetComboBoxMatchingItem(ComboBox comboBox)
+		{
+			int newIndex;
+			if (comboBox.Text=="") 
+			{
+				newIndex=0;
+			}
+			else 
+			{
+				newIndex=comboBox.FindString(comboBox.Text);
+			}
+			comboBox.SelectedIndex=newIndex;
+		}
+	}
+}
