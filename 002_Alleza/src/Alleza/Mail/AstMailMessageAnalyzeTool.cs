@@ -565,6 +565,43 @@ namespace Alleza.Mail
 		}
 
 		/// <summary>
+		/// Break the header text into its header lines.
+		/// </summary>
+		/// <param name="srcText">Header text</param>
+		/// <returns>Array of header lines</returns>
+		public static string[] ConvertToHeaderArray(string srcText)
+		{
+			// Empty input returns null, as ConvertToAddressCommentArray does. A folded line (one
+			// starting with a space or tab) stays in its header's element with its CRLF, so the
+			// element can be unfolded with ConvertToSingleLineHeader or sent again as it is.
+			if(srcText=="")
+			{
+				return null;
+			}
+
+			System.Collections.ArrayList alHeaders=new System.Collections.ArrayList();
+			string[] strLines=srcText.Split(new string[]{CRLF},StringSplitOptions.None);
+
+			for(int i=0;i<strLines.Length;i++)
+			{
+				if(strLines[i]=="")
+				{
+					continue;
+				}
+				if((strLines[i].StartsWith(" ")||strLines[i].StartsWith("\t"))&&alHeaders.Count>0)
+				{
+					alHeaders[alHeaders.Count-1]=(string)alHeaders[alHeaders.Count-1]+CRLF+strLines[i];
+				}
+				else
+				{
+					alHeaders.Add(strLines[i]);
+				}
+			}
+
+			return (string[])alHeaders.ToArray(typeof(string));
+		}
+
+		/// <summary>
 		/// Return the array of email account from the target text.
 		/// </summary>
 		/// <param name="srcText">Original text</param>
