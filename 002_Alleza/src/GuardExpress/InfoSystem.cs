@@ -8,11 +8,6 @@ using System.Text;
 
 using System.Net.Sockets;
 
-using Tamir.IPLib;
-using Tamir.IPLib.Packets;
-using Tamir.IPLib.Win32;
-using Tamir.IPLib.Util;
-
 namespace GuardExpress 
 {
 	/// <summary>
