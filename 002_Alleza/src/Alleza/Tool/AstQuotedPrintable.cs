@@ -176,6 +176,7 @@ namespace Alleza.Tool
 			strTemp = strTemp.Replace(CRLF, "\r");
 			strTemp = strTemp.Replace("\n", "\r");
 			strTemp = strTemp.Replace("=\r", "");
+			strTemp = strTemp.Replace("\r", CRLF);
 			int	intPos = 0;
 			while (intPos < strTemp.Length)
 			{
