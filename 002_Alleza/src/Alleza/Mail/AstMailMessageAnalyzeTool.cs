@@ -770,7 +770,7 @@ namespace Alleza.Mail
 				sblDest.Append(bytHashResult[i].ToString("x2"));
 			}
 
-			return sblDest.ToString(0,sblDest.Length-1);
+			return sblDest.ToString();
 		}
 
 		/// <summary>
@@ -831,7 +831,7 @@ namespace Alleza.Mail
 				{
 					sblDest.Append(bytHashResult[i].ToString("x2"));
 				}
-				strFileHash=sblDest.ToString(0,sblDest.Length-1);
+				strFileHash=sblDest.ToString();
 			}
 			catch
 			{

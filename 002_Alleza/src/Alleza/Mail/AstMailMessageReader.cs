@@ -104,9 +104,8 @@ namespace Alleza.Mail
 			// を探すため、＜CRLF＞＜CRLF＞の文字列がないかを探しにいき、
 			// 無い場合は、メッセージ全体をヘッダとして扱います。
 			int intPos = this.mstrSrcMessage.IndexOf(CRLF + CRLF);
-			// The test is > 0, not >= 0, so a message that starts with a blank line (intPos 0) is
-			// treated as all header.
-			if (intPos > 0)
+			// A message that starts with the blank line (intPos 0) has an empty header.
+			if (intPos >= 0)
 			{
 				// ヘッダ部分と本文部分とを切り分けます。
 				strHeader = this.mstrSrcMessage.Substring(0, intPos);
@@ -519,9 +518,7 @@ namespace Alleza.Mail
 				{
 					if (mstrReceivedArray.Length > 0)
 					{
-						// Index 0 is the first Received header in the text, which is the one added
-						// last by a server, despite the "last" in the property name.
-						this.mstrLastReceivedDate = AstMailMessageAnalyzeTool.GetRfcDateText(mstrReceivedArray[0]);
+						this.mstrLastReceivedDate = AstMailMessageAnalyzeTool.GetRfcDateText(mstrReceivedArray[mstrReceivedArray.Length - 1]);
 					}
 				}
 				string strMailAddress = "";
