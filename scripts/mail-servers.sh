@@ -2,6 +2,7 @@
 # The local mail servers that the Alleza mail tests and the example talk to, on loopback only:
 #   Postfix  SMTP 127.0.0.1:2525  (HELO from 127.0.0.1, or EHLO with AUTH CRAM-MD5, LOGIN, PLAIN
 #                                  through Dovecot's auth)
+#            and 127.0.0.1:2526   (the same, with AUTH as the last line of the EHLO reply)
 #   Dovecot  POP3 127.0.0.1:11110 (USER/PASS and APOP)
 # One mail domain, mail.test, with the users user1, user2 and user3 (passwords pass1, pass2,
 # pass3); a message sent through Postfix lands in the maildirs that Dovecot serves.
@@ -104,9 +105,11 @@ postconf -e \
 	"virtual_gid_maps = static:8" \
 	"virtual_minimum_uid = 1"
 postconf -M "127.0.0.1:2525/inet = 127.0.0.1:2525 inet n - n - - smtpd"
+postconf -M "127.0.0.1:2526/inet = 127.0.0.1:2526 inet n - n - - smtpd -o smtpd_discard_ehlo_keywords=silent-discard,enhancedstatuscodes,8bitmime,dsn,smtputf8,chunking"
 postconf -F "*/*/chroot = n"
 postfix start >/dev/null 2>&1
 
 wait_port 11110
 wait_port 2525
-echo "mail-servers: Postfix on 127.0.0.1:2525, Dovecot POP3 on 127.0.0.1:11110"
+wait_port 2526
+echo "mail-servers: Postfix on 127.0.0.1:2525 and :2526, Dovecot POP3 on 127.0.0.1:11110"

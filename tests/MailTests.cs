@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -83,6 +85,43 @@ namespace Tests
 			smtp.Port = 2525;
 			smtp.Timeout = 20000;
 			return smtp;
+		}
+
+		/// <summary>
+		/// A loopback peer that sends the text and then ends its side of the connection, so the
+		/// client's reads reach the end of the stream; it reads what comes until the client closes.
+		/// </summary>
+		private static int PeerThatEnds(string text)
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Thread peer = new Thread(delegate ()
+			{
+				using (Socket socket = listener.AcceptSocket())
+				{
+					listener.Stop();
+					socket.Send(Encoding.ASCII.GetBytes(text));
+					socket.Shutdown(SocketShutdown.Send);
+					socket.ReceiveTimeout = 10000;
+					try { while (socket.Receive(new byte[1024]) > 0) { } } catch (SocketException) { }
+				}
+			});
+			peer.IsBackground = true;
+			peer.Start();
+			return ((IPEndPoint)listener.LocalEndpoint).Port;
+		}
+
+		/// <summary>Runs the call on a thread of its own and fails unless it ends within 10 s.</summary>
+		private static bool EndsSoon(Func<bool> call)
+		{
+			bool result = false;
+			Exception error = null;
+			Thread thread = new Thread(delegate () { try { result = call(); } catch (Exception e) { error = e; } });
+			thread.IsBackground = true;
+			thread.Start();
+			Assert.True(thread.Join(10000), "the call still waits");
+			Assert.Null(error);
+			return result;
 		}
 
 		[Fact]
@@ -210,13 +249,46 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Pop_WrongPasswordFails()
+		public void Smtp_AuthOnTheLastEhloLine_PeerEndingMidReply()
+		{
+			// Postfix on 2526 ends its EHLO reply with "250 AUTH ...".
+			AstSMTP smtp = Smtp();
+			smtp.Port = 2526;
+			smtp.Auth = true;
+			smtp.AuthPlain = true;
+			smtp.UserId = "user1@mail.test";
+			smtp.Password = "pass1";
+			Assert.True(smtp.Connect());
+			smtp.Close();
+
+			smtp = Smtp();
+			smtp.Port = PeerThatEnds("220 no line end");
+			Assert.False(EndsSoon(smtp.Connect));
+			smtp.Close();
+		}
+
+		[Fact]
+		public void Pop_WrongPasswordErrorRepliesAndPeerEnding()
 		{
 			AstPOP pop = Pop(1, false, "wrong");
 			Assert.False(pop.Connect());
 			pop.Close();
 			// The right password still logs in (and ends the server's delay for this address).
-			Assert.Equal(0, CountMail(1));
+			pop = Pop(1, false);
+			Assert.True(pop.Connect());
+			// No message 9: each request gets a one-line -ERR.
+			Assert.Equal("", pop.ReceiveMessageHeader(9));
+			Assert.Equal("", pop.ReceiveMessage(9));
+			Assert.Null(pop.ReceiveMessageBytes(9));
+			Assert.Equal(0, pop.GetMessageCount());
+			pop.Close();
+
+			pop = Pop(1, false);
+			pop.Port = PeerThatEnds("+OK ready\r\n");
+			Assert.False(EndsSoon(pop.Connect));
+			Assert.True(EndsSoon(() => pop.ReceiveMessage(1) == ""));
+			Assert.True(EndsSoon(() => pop.ReceiveMessageBytes(1) == null));
+			pop.Close();
 		}
 
 		[Fact]
@@ -274,6 +346,8 @@ namespace Tests
 			Assert.Equal("a;b.txt", AstMailMessageAnalyzeTool.GetParameterValue("attachment; FileName=\"a;b.txt\"", "filename"));
 			Assert.Equal("us-ascii", AstMailMessageAnalyzeTool.GetParameterValue("text/plain; charset=us-ascii; format=flowed", "charset"));
 			Assert.Equal("", AstMailMessageAnalyzeTool.GetParameterValue("text/plain", "charset"));
+			Assert.Equal("x.txt", AstMailMessageAnalyzeTool.GetParameterValue("attachment; filename = \"x.txt\"", "filename"));
+			Assert.Equal("us-ascii", AstMailMessageAnalyzeTool.GetParameterValue("text/plain; charset = us-ascii", "charset"));
 
 			Assert.Equal("5 Mar 2014 10:20 +0900", AstMailMessageAnalyzeTool.GetRfcDateText("Received; 5 Mar 2014 10:20 +0900 x"));
 			Assert.Equal("Wed, 05 Mar 2014 10:20:30 GMT", AstMailMessageAnalyzeTool.GetRfcDateText("by x; Wed, 05 Mar 2014 10:20:30 GMT"));
@@ -295,6 +369,7 @@ namespace Tests
 			Assert.Equal("k@x.test (" + AstMailMessageAnalyzeTool.ConvertToEncodedHeader("鈴木", Jis) + "),\r\n m@x.test (Mori)",
 				AstMailMessageAnalyzeTool.ConvertToEncodedAddressText("(鈴木) k@x.test, m@x.test (Mori)", Jis));
 			Assert.Equal("\"<b>\" <b@x.test>", AstMailMessageAnalyzeTool.ConvertToEncodedAddressText("\"<b>\" <b@x.test>", Jis));
+			Assert.Equal("", AstMailMessageAnalyzeTool.ConvertToEncodedAddressText("", Jis));
 			Assert.Equal(new string[] { "a@x.test", "b.c@y.x.test" }, AstMailMessageAnalyzeTool.GetMailAddressArray("A <a@x.test>, b.c@y.x.test"));
 			Assert.Null(AstMailMessageAnalyzeTool.GetMailAddressArray("nobody"));
 			Assert.True(AstMailMessageAnalyzeTool.IsMailAddress("a@x.test"));
@@ -311,7 +386,10 @@ namespace Tests
 			Assert.Equal("a", AstMailMessageAnalyzeTool.TrimEndCRLF("a\r\n\r\n"));
 
 			Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", AstMailMessageAnalyzeTool.GetHashString("abc", Encoding.ASCII));
-			Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", AstMailMessageAnalyzeTool.GetFileHashString(WriteFile("abc.txt", Encoding.ASCII.GetBytes("abc"))));
+			string abc = WriteFile("abc.txt", Encoding.ASCII.GetBytes("abc"));
+			Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", AstMailMessageAnalyzeTool.GetFileHashString(abc));
+			// The file is closed again: it can be opened for writing alone.
+			File.Open(abc, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 			Assert.Equal("", AstMailMessageAnalyzeTool.GetFileHashString(Path.Combine(dir, "none")));
 			Assert.Equal("", AstMailMessageAnalyzeTool.GetHashString((byte[])null));
 

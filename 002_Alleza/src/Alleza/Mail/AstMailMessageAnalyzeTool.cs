@@ -86,9 +86,9 @@ namespace Alleza.Mail
 			
 			if(m.Success)
 			{
-				// Skips the name and one character, then trims whitespace and quotes below. For
-				// example, boundary="abc" gives abc.
-				strRet=m.Value.Substring(parameterName.Length+1);
+				// Skips the name and the '=', then trims whitespace and quotes below. For example,
+				// boundary = "abc" gives abc.
+				strRet=m.Value.Substring(m.Value.IndexOf('=')+1);
 			}
 			else
 			{
@@ -97,7 +97,7 @@ namespace Alleza.Mail
 				m=re.Match(header);
 				if(m.Success)
 				{
-					strRet=m.Value.Substring(parameterName.Length+1);
+					strRet=m.Value.Substring(m.Value.IndexOf('=')+1);
 				}
 				
 			}
@@ -240,6 +240,11 @@ namespace Alleza.Mail
 
 
 			string[] strArray=ConvertToAddressCommentArray(srcText);
+			// Empty text has no entries and gives "".
+			if(strArray==null)
+			{
+				return strRet;
+			}
 
 
 			string strPattern="\".*?\"|\\(.*?\\)";
@@ -838,6 +843,7 @@ namespace Alleza.Mail
 
 			}
 
+			sr.Close();
 			sr=null;
 			System.GC.Collect();
 

@@ -419,6 +419,10 @@ namespace Alleza.Mail
 			{
 				Application.DoEvents();
 				int	intBytes = mNS.Read(data ,0 ,data.Length);
+				if (intBytes == 0)		// 서버가 연결을 끊었다
+				{
+					break;
+				}
 				retvalue += enc.GetString(data ,0 ,intBytes);
 			}
 			while (!retvalue.EndsWith(CRLF));
@@ -447,6 +451,11 @@ namespace Alleza.Mail
 				else
 				{
 					strLast += System.Text.Encoding.ASCII.GetString(data, 0, intBytes);
+				}
+				// 서버가 연결을 끊었거나, 한 줄의 에러 응답(-ERR)이 끝났다
+				if (intBytes == 0 || (ms.GetBuffer()[0] == '-' && strLast.EndsWith(CRLF)))
+				{
+					break;
 				}
 			}
 			while (!strLast.EndsWith("\r\n.\r\n"));
@@ -492,6 +501,11 @@ namespace Alleza.Mail
 				else
 				{
 					strLast += System.Text.Encoding.ASCII.GetString(arrBuffer, 0, intBytes);
+				}
+				// 서버가 연결을 끊었거나, 한 줄의 에러 응답(-ERR)이 끝났다
+				if (intBytes == 0 || (ms.GetBuffer()[0] == '-' && strLast.EndsWith(CRLF)))
+				{
+					break;
 				}
 			}
 			while (!strLast.EndsWith("\r\n.\r\n"));

@@ -169,7 +169,7 @@ namespace Alleza.Mail
 					blnRet = false;
 				}
 				// サーバからのメール認証のタイプを取得
-				strRegexHeader = "(?i)250-AUTH\\s.+?" + CRLF;
+				strRegexHeader = "(?i)250[- ]AUTH\\s.+?" + CRLF;
 				objRegex = new Regex(strRegexHeader);
 				objMatch = objRegex.Match(strReceived);
 				strAuthText = objMatch.ToString();
@@ -351,7 +351,8 @@ namespace Alleza.Mail
 				strBody = strBody.TrimEnd(new char[] {'\r'});
 			}
 			// A blank line (the CRLF after the last header's CRLF) separates the header from the
-			// body. Lines starting with "." inside the body are not dot-stuffed here.
+			// body. Lines starting with "." inside the body are not dot-stuffed here: the message
+			// comes in its sent form, whose dots AstMailMessageWriter has already doubled.
 			string strMessage = strQdata + CRLF + strBody;
 
 			try
@@ -500,9 +501,12 @@ namespace Alleza.Mail
 				// DoEvents keeps the Windows Forms UI responsive while the blocking Read waits,
 				// for up to Timeout ms per Read.
 				Application.DoEvents();
-				// Read returns 0 when the server closes the connection. Nothing is appended then,
-				// but the loop keeps reading until the ReceiveTimeout exception.
+				// Read returns 0 when the server closes the connection; what arrived is returned then.
 				int intReceivedBytes = mNS.Read(bytReceived, 0, bytReceived.Length);
+				if (intReceivedBytes == 0)
+				{
+					break;
+				}
 				strReceived = strReceived + enc.GetString(bytReceived, 0, intReceivedBytes);
 			} while (strReceived.EndsWith(CRLF) == false);
 			return strReceived;
@@ -528,8 +532,11 @@ namespace Alleza.Mail
 				bytK_ipad[i] = 0x36;
 				bytK_opad[i] = 0x5c;
 			}
-			// A password longer than 64 bytes overruns the pad arrays; HMAC would first hash such
-			// a key.
+			// As HMAC does, a password longer than the 64-byte block is first hashed to its digest.
+			if (bytClearString.Length > 64)
+			{
+				bytClearString = objMD5.ComputeHash(bytClearString);
+			}
 			for (int i = 0; i < bytClearString.Length; i++)
 			{
 				bytK_ipad[i] = (byte)(bytK_ipad[i] ^ bytClearString[i]);
