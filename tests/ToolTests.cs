@@ -114,6 +114,10 @@ namespace Tests
 			combo.Text = "kiwi";
 			AstControlManager.SetComboBoxMatchingItem(combo);
 			Assert.Equal(-1, combo.SelectedIndex);
+			// An empty combo with no text selects nothing.
+			combo = new ComboBox();
+			AstControlManager.SetComboBoxMatchingItem(combo);
+			Assert.Equal(-1, combo.SelectedIndex);
 		}
 
 		[Fact]

@@ -1,8 +1,10 @@
 /*
  * Stand-in for the Windows shell (shell32.dll), which is not here: only SHGetFileInfo, which
- * Alleza.Tool.AstShell calls for a file's small icon. It does not look at the file; it hands
- * back a blank 16x16 icon made with libgdiplus, which Icon.FromHandle takes under Mono.
- * Mapped by Alleza.dll.config (dllmap shell32.dll -> libshell32.so); built by Alleza.csproj.
+ * Alleza.Tool.AstShell calls for a file's small icon, and user32.dll's DestroyIcon, with which
+ * AstShell frees that icon. It does not look at the file; it hands back a blank 16x16 icon made
+ * with libgdiplus, which Icon.FromHandle takes under Mono.
+ * Mapped by Alleza.dll.config (dllmap shell32.dll and user32.dll -> libshell32.so); built by
+ * Alleza.csproj.
  */
 #include <stdint.h>
 #include <stddef.h>
@@ -47,4 +49,9 @@ void *SHGetFileInfo(const char *pszPath, uint32_t dwFileAttributes, SHFILEINFO_H
 	GdipDisposeImage(bitmap);
 	psfi->hIcon = icon;
 	return icon;
+}
+
+int DestroyIcon(void *hIcon)
+{
+	return GdipDisposeImage(hIcon) == 0;
 }

@@ -9,7 +9,7 @@ namespace Alleza.Tool
 			int newIndex;
 			if (comboBox.Text=="") 
 			{
-				newIndex=0;
+				newIndex=(comboBox.Items.Count>0)?0:-1;
 			}
 			else 
 			{

@@ -63,7 +63,7 @@ namespace Alleza.Tool
 			{
 				for(int i=0;i<mdiChildCount;i++)
 				{
-					if(mdiParent.MdiChildren[i].Name==mdiChildName && mdiParent.MdiChildren[i].Tag==tag)
+					if(mdiParent.MdiChildren[i].Name==mdiChildName && object.Equals(mdiParent.MdiChildren[i].Tag,tag))
 					{
 						return mdiParent.MdiChildren[i];
 					}

@@ -9,6 +9,8 @@ namespace Alleza.Tool
 	{
 		[DllImport("shell32.dll")]
 		private static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbFileInfo, uint uFlags);
+		[DllImport("user32.dll")]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 		
 
 		[StructLayout(LayoutKind.Sequential,CharSet=CharSet.Auto)] 
@@ -35,7 +37,9 @@ namespace Alleza.Tool
 			}
 			SHFILEINFO fileInfo=new SHFILEINFO();
 			SHGetFileInfo(path, (uint)0, ref fileInfo, (uint)Marshal.SizeOf(fileInfo),(uint)(SHGFI_ICON | SHGFI_SMALLICON));
-			Icon icon=System.Drawing.Icon.FromHandle(fileInfo.hIcon);
+			// The icon is copied so that the shell's handle can be destroyed.
+			Icon icon=(Icon)System.Drawing.Icon.FromHandle(fileInfo.hIcon).Clone();
+			DestroyIcon(fileInfo.hIcon);
 			return icon;
 		}
 
