@@ -136,10 +136,11 @@ namespace SysLog
 
 				// The file is opened and written under the lock and the list is cleared only after
 				// all lines are written, so a failed write keeps the entries for the next cycle.
+				StreamWriter sw = null;
 				try
 				{
 					//ログファイルをオープン
-					StreamWriter sw = new StreamWriter(LOG_FILE,true,Encoding.GetEncoding("Shift_JIS"));
+					sw = new StreamWriter(LOG_FILE,true,Encoding.GetEncoding("Shift_JIS"));
 
 					//配列を１件ずつ取り出し、メッセージとしてログファイルに書き込む
 					lock (arr_log)
@@ -160,6 +161,8 @@ namespace SysLog
 				}
 				catch(System.Exception e)
 				{
+				    // A file whose write failed is closed too; an error while closing is ignored.
+				    try { if (sw != null) sw.Dispose(); } catch { }
 				    // Shown from the writer thread, so the dialog blocks further flushing until it
 				    // is closed.
 				    System.Windows.Forms.MessageBox.Show(e.Message,
