@@ -13,11 +13,11 @@ namespace Alleza.Tool
 			}
 			if(newLength>=targetArray.Length)
 			{
-				Array.Copy((Array)targetArray,(Array)newArray,targetArray.Length);
+				Array.Copy(targetArray,newArray,targetArray.Length);
 			}
 			else 
 			{
-				Array.Copy((Array)targetArray,(Array)newArray,newLength);
+				Array.Copy(targetArray,newArray,newLength);
 			}
 			return newArray;
 		}
@@ -31,11 +31,11 @@ namespace Alleza.Tool
 			}
 			if(newLength>=targetArray.Length)
 			{
-				Array.Copy((Array)targetArray,(Array)newArray,targetArray.Length);
+				Array.Copy(targetArray,newArray,targetArray.Length);
 			}
 			else 
 			{
-				Array.Copy((Array)targetArray,(Array)newArray,newLength);
+				Array.Copy(targetArray,newArray,newLength);
 			}
 			return newArray;
 		}
@@ -49,11 +49,11 @@ namespace Alleza.Tool
 			}
 			if(newLength>=targetArray.Length)
 			{
-				Array.Copy((Array)targetArray,(Array)newArray,targetArray.Length);
+				Array.Copy(targetArray,newArray,targetArray.Length);
 			}
 			else 
 			{
-				Array.Copy((Array)targetArray,(Array)newArray,newLength);
+				Array.Copy(targetArray,newArray,newLength);
 			}
 			return newArray;
 		}

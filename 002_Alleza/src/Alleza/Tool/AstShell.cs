@@ -36,7 +36,7 @@ namespace Alleza.Tool
 				return null;
 			}
 			SHFILEINFO fileInfo=new SHFILEINFO();
-			SHGetFileInfo(path, (uint)0, ref fileInfo, (uint)Marshal.SizeOf(fileInfo),(uint)(SHGFI_ICON | SHGFI_SMALLICON));
+			SHGetFileInfo(path, 0, ref fileInfo, (uint)Marshal.SizeOf(fileInfo), SHGFI_ICON | SHGFI_SMALLICON);
 			// The icon is copied so that the shell's handle can be destroyed.
 			Icon icon=(Icon)System.Drawing.Icon.FromHandle(fileInfo.hIcon).Clone();
 			DestroyIcon(fileInfo.hIcon);
