@@ -59,13 +59,13 @@ namespace Alleza.Tool
 			{
 				return "";
 			}
-			StringBuilder	sbTemp1 = new StringBuilder();
-			StringBuilder	sbTemp2 = new StringBuilder();
+			StringBuilder	sbDest = new StringBuilder();
+			StringBuilder	sbEscaped = new StringBuilder();
 			for (int intCount = 0; intCount < srcBytes.Length; intCount ++)
 			{
-				sbTemp2.Append(mstrEncoded[srcBytes[intCount]]);
+				sbEscaped.Append(mstrEncoded[srcBytes[intCount]]);
 			}
-			string	src = sbTemp2.ToString();
+			string	src = sbEscaped.ToString();
 			if (src.Length > 76)
 			{
 				int	intLimit = src.Length;
@@ -110,11 +110,11 @@ namespace Alleza.Tool
 							strDest = strTemp;
 							break;
 					}
-					sbTemp1.Append(strDest);
+					sbDest.Append(strDest);
 					intIndex += intLen;
 					if (intIndex < intLimit)
 					{
-						sbTemp1.Append("="+CRLF);
+						sbDest.Append("="+CRLF);
 					}
 				}
 			}
@@ -140,10 +140,10 @@ namespace Alleza.Tool
 							strDest = strTemp;
 							break;
 					}
-					sbTemp1.Append(strDest);
+					sbDest.Append(strDest);
 				}
 			}
-			return sbTemp1.ToString();
+			return sbDest.ToString();
 		}
 		//--------------------------------------------------------------------------------
 		/// <summary>
@@ -192,9 +192,9 @@ namespace Alleza.Tool
 					{
 						try
 						{
-							string	strTemp1 = strTemp.Substring(intPos, 3);
-							byte[]	btTemp1 = System.Text.Encoding.ASCII.GetBytes(strTemp1);
-							ms.Write(btTemp1, 0, btTemp1.Length);
+							string	strEscape = strTemp.Substring(intPos, 3);
+							byte[]	btEscape = System.Text.Encoding.ASCII.GetBytes(strEscape);
+							ms.Write(btEscape, 0, btEscape.Length);
 						}
 						catch
 						{
@@ -206,8 +206,8 @@ namespace Alleza.Tool
 				{
 					try
 					{
-						string	strTemp1 = strTemp.Substring(intPos, 1);
-						ms.WriteByte(Convert.ToByte(char.Parse(strTemp1)));
+						string	strChar = strTemp.Substring(intPos, 1);
+						ms.WriteByte(Convert.ToByte(char.Parse(strChar)));
 					}
 					catch
 					{
