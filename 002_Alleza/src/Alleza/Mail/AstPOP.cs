@@ -151,7 +151,7 @@ namespace Alleza.Mail
 			this.mTC = new TcpClient();
 			this.mTC.ReceiveTimeout      = this.mintTimeout;
 			this.mTC.SendTimeout         = this.mintTimeout;
-			this.mTC.ReceiveBufferSize   = 1024*1024*1;
+			this.mTC.ReceiveBufferSize   = 1024*1024;
 			try
 			{
 				this.mTC.Connect(this.mstrServer, this.mintPort);
@@ -207,7 +207,7 @@ namespace Alleza.Mail
 			}
 			if (!blnRetCode)
 			{
-				SendText("QUIT" + "\r\n");
+				SendText("QUIT" + CRLF);
 			}
 			return blnRetCode;
 		}
@@ -218,7 +218,7 @@ namespace Alleza.Mail
 		public bool Close()
 		{
 			bool	blnRetCode = true;
-			this.SendText("QUIT" + "\r\n");
+			this.SendText("QUIT" + CRLF);
 			try
 			{
 				this.mTC.Close();
@@ -275,9 +275,9 @@ namespace Alleza.Mail
 					string[]	strs = strAnswer.Split(new char[] {'\r'});
 					int	intLines = Math.Min(intCount, strs.Length - 1);
 					astrListMail = new String[intLines];
-					for (int intCount1 = 0; intCount1 < intLines; intCount1 ++)
+					for (int intLine = 0; intLine < intLines; intLine ++)
 					{
-						astrListMail[intCount1] = strs[intCount1 + 1];
+						astrListMail[intLine] = strs[intLine + 1];
 					}
 				}
 				else
@@ -303,8 +303,8 @@ namespace Alleza.Mail
 			strResponse = this.ReceiveMultiLineText(enc);
 			if (strResponse.StartsWith("+OK"))
 			{
-				int	intTemp1 = strResponse.IndexOf(CRLF);
-				strResponse = strResponse.Substring(intTemp1 + CRLF.Length);
+				int	intStatusEnd = strResponse.IndexOf(CRLF);
+				strResponse = strResponse.Substring(intStatusEnd + CRLF.Length);
 				int	intLen = (CRLF.Length) + (CRLF.Length) + 1;
 				strRetCode = strResponse.Substring(0, strResponse.Length - intLen);
 			}
@@ -334,8 +334,8 @@ namespace Alleza.Mail
 			strResponse = this.ReceiveMultiLineText(enc);
 			if (strResponse.StartsWith("+OK"))
 			{
-				int	intTemp1 = strResponse.IndexOf(CRLF);
-				strResponse = strResponse.Substring(intTemp1 + CRLF.Length);
+				int	intStatusEnd = strResponse.IndexOf(CRLF);
+				strResponse = strResponse.Substring(intStatusEnd + CRLF.Length);
 				int	intLen = (CRLF.Length) + (CRLF.Length) + 1;
 				strRetCode = strResponse.Substring(0, strResponse.Length - intLen);
 				if (!this.mblnLeaveMessage)
@@ -458,7 +458,7 @@ namespace Alleza.Mail
 					break;
 				}
 			}
-			while (!strLast.EndsWith("\r\n.\r\n"));
+			while (!strLast.EndsWith(CRLF + "." + CRLF));
 			try
 			{
 				retvalue = enc.GetString(ms.ToArray());
@@ -508,7 +508,7 @@ namespace Alleza.Mail
 					break;
 				}
 			}
-			while (!strLast.EndsWith("\r\n.\r\n"));
+			while (!strLast.EndsWith(CRLF + "." + CRLF));
 			arrBuffer = null;
 			GC.Collect();
 			return ms.ToArray();
