@@ -239,8 +239,8 @@ namespace Alleza.Mail
 						Array.Copy(bytUserId, 0, bytAuthText, 1, bytUserId.Length);
 						bytAuthText[bytUserId.Length + 1] = 0x00;
 						Array.Copy(bytPassword, 0, bytAuthText, bytUserId.Length + 2, bytPassword.Length);
-						string strAuthText2 = System.Convert.ToBase64String(bytAuthText);
-						this.SendText("AUTH PLAIN " + strAuthText2 + CRLF);
+						string strPlainAuthText = System.Convert.ToBase64String(bytAuthText);
+						this.SendText("AUTH PLAIN " + strPlainAuthText + CRLF);
 						blnAuthFinished = true;
 					}
 				}
@@ -323,7 +323,7 @@ namespace Alleza.Mail
 				return false;
 			}
 			int i;
-			string strQdata = "";
+			string strSendHeader = "";
 			for (i = 0; i < strHeaders.Length; i++)
 			{
 				// Bcc lines are left out of the transmitted header, yet Bcc addresses still get a
@@ -331,7 +331,7 @@ namespace Alleza.Mail
 				// depending on how ConvertToHeaderArray splits them.
 				if (!strHeaders[i].ToLower().StartsWith("bcc:"))
 				{
-					strQdata += strHeaders[i] + CRLF;
+					strSendHeader += strHeaders[i] + CRLF;
 				}
 			}
 
@@ -353,7 +353,7 @@ namespace Alleza.Mail
 			// A blank line (the CRLF after the last header's CRLF) separates the header from the
 			// body. Lines starting with "." inside the body are not dot-stuffed here: the message
 			// comes in its sent form, whose dots AstMailMessageWriter has already doubled.
-			string strMessage = strQdata + CRLF + strBody;
+			string strMessage = strSendHeader + CRLF + strBody;
 
 			try
 			{
@@ -439,8 +439,7 @@ namespace Alleza.Mail
 			byte[] bytSend;
 			// The text is written in chunks of up to 1,048,576 characters. The limit counts
 			// characters, not bytes.
-			int maxStreamWriteSize = 1024 * 1024; // 1048576 // 1024 * 1024
-			// Maximum size of one writing 
+			int maxStreamWriteSize = 1024 * 1024; // Maximum size of one writing
 			int offset = 0;
 			while (offset < text.Length)
 			{
@@ -467,8 +466,7 @@ namespace Alleza.Mail
 				return;
 			}
 			byte[] bytSend;
-			int maxStreamWriteSize = 1024 * 1024; // 1048576 // 1024 * 1024
-			// Maximum size of one writing 
+			int maxStreamWriteSize = 1024 * 1024; // Maximum size of one writing
 			int offset = 0;
 			while (offset < text.Length)
 			{
