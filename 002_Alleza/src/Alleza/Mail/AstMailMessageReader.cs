@@ -406,8 +406,8 @@ namespace Alleza.Mail
 					for (int i = 0; i < strHeaderArray.Length; i++)
 					{
 						string strHeader = strHeaderArray[i].Trim();
-						string strHeaderNameTmp = AstMailMessageAnalyzeTool.GetHeaderName(strHeader);
-						if (strHeaderNameTmp.ToLower() == headerName.ToLower())
+						string strHeaderName = AstMailMessageAnalyzeTool.GetHeaderName(strHeader);
+						if (strHeaderName.ToLower() == headerName.ToLower())
 						{
 							strReturn = AstMailMessageAnalyzeTool.GetHeaderValue(strHeader);
 							break;
@@ -448,69 +448,69 @@ namespace Alleza.Mail
 					string strHeader = strHeaderArray[i].Trim();
 					strHeader = AstMailMessageAnalyzeTool.ConvertToSingleLineHeader(strHeader);
 					string strHeaderName = AstMailMessageAnalyzeTool.GetHeaderName(strHeader);
-					string strHeaderValueT = AstMailMessageAnalyzeTool.GetHeaderValue(strHeader);
+					string strHeaderValue = AstMailMessageAnalyzeTool.GetHeaderValue(strHeader);
 					switch (strHeaderName.ToLower())
 					{
 						case "from":
-							mstrFrom = strHeaderValueT;
+							mstrFrom = strHeaderValue;
 							break;
 						case "sender":
-							mstrSender = strHeaderValueT;
+							mstrSender = strHeaderValue;
 							break;
 						case "reply-to":
-							mstrReply_To = strHeaderValueT;
+							mstrReply_To = strHeaderValue;
 							break;
 						case "to":
 							intToCount = intToCount + 1;
 							strToArray = AstArray.ConvertArrayLength(strToArray, intToCount);
-							strToArray[intToCount - 1] = strHeaderValueT;
+							strToArray[intToCount - 1] = strHeaderValue;
 							break;
 						case "cc":
 							intCcCount = intCcCount + 1;
 							strCcArray = AstArray.ConvertArrayLength(strCcArray, intCcCount);
-							strCcArray[intCcCount - 1] = strHeaderValueT;
+							strCcArray[intCcCount - 1] = strHeaderValue;
 							break;
 						case "bcc":
 							intBccCount = intBccCount + 1;
 							strBccArray = AstArray.ConvertArrayLength(strBccArray, intBccCount);
-							strBccArray[intBccCount - 1] = strHeaderValueT;
+							strBccArray[intBccCount - 1] = strHeaderValue;
 							break;
 						case "subject":
-							mstrSubject = strHeaderValueT;
+							mstrSubject = strHeaderValue;
 							break;
 						case "date":
-							mstrDate = strHeaderValueT;
+							mstrDate = strHeaderValue;
 							break;
 						case "message-id":
-							mstrMessage_Id = strHeaderValueT;
+							mstrMessage_Id = strHeaderValue;
 							break;
 						case "in-reply-to":
-							mstrIn_Reply_To = strHeaderValueT;
+							mstrIn_Reply_To = strHeaderValue;
 							break;
 						case "references":
-							mstrReferences = strHeaderValueT;
+							mstrReferences = strHeaderValue;
 							break;
 						case "return-path":
-							mstrReturn_Path = strHeaderValueT;
+							mstrReturn_Path = strHeaderValue;
 							break;
 						case "received":
 							intReceivedCount = intReceivedCount + 1;
 							// mstrReceivedArray starts as null, so ConvertArrayLength must accept
 							// a null array. It stays null when there is no Received header.
 							mstrReceivedArray = AstArray.ConvertArrayLength(mstrReceivedArray, intReceivedCount);
-							mstrReceivedArray[intReceivedCount - 1] = strHeaderValueT;
+							mstrReceivedArray[intReceivedCount - 1] = strHeaderValue;
 							break;
 						case "mime-version":
-							mstrMIME_Version = strHeaderValueT;
+							mstrMIME_Version = strHeaderValue;
 							break;
 						case "content-type":
-							mstrContent_Type = strHeaderValueT;
+							mstrContent_Type = strHeaderValue;
 							break;
 						case "content-transfer-encoding":
-							mstrContent_Transfer_Encoding = strHeaderValueT;
+							mstrContent_Transfer_Encoding = strHeaderValue;
 							break;
 						case "content-disposition":
-							mstrContent_Disposition = strHeaderValueT;
+							mstrContent_Disposition = strHeaderValue;
 							break;
 					}
 				}
@@ -833,27 +833,27 @@ namespace Alleza.Mail
 				else
 				{
 					// Boundary文字列の処理をきれいに行うために、特別文字のエスケープ処理を施します。
-					string strBoundaryText2 = AstMailMessageAnalyzeTool.GetEscapedRegexText(strBoundaryText);
+					string strEscapedBoundary = AstMailMessageAnalyzeTool.GetEscapedRegexText(strBoundaryText);
 					// マルチパート化されたメッセージをパートごとに切り分ける正規表現
-					Regex objRegex1 = new Regex(CRLF + strBoundaryText2 + CRLF);
+					Regex objPartRegex = new Regex(CRLF + strEscapedBoundary + CRLF);
 					// When the boundary is not found, IndexOf gives -1, so this sum is boundary
 					// length + 1. The >= 0 check below therefore always passes; intBodyLength is
 					// what actually stops parsing.
-					int intMailHeaderEnd = strSrcText.IndexOf(strBoundaryText) +
+					int intPartsStart = strSrcText.IndexOf(strBoundaryText) +
 						strBoundaryText.Length + CRLF.Length;
 					// Finding the closing delimiter "--boundary--" ends the last part; without it,
 					// intBodyLength is negative and no parts are produced.
-					int intMailBodyStart = strSrcText.IndexOf(CRLF + strBoundaryText + "--");
-					int intBodyLength = intMailBodyStart - intMailHeaderEnd;
-					if (intMailHeaderEnd >= 0)
+					int intPartsEnd = strSrcText.IndexOf(CRLF + strBoundaryText + "--");
+					int intBodyLength = intPartsEnd - intPartsStart;
+					if (intPartsStart >= 0)
 					{
 						if (intBodyLength > 0)
 						{
-							string strMessageBody = strSrcText.Substring(intMailHeaderEnd, intBodyLength);
+							string strMessageBody = strSrcText.Substring(intPartsStart, intBodyLength);
 							// The split consumes the CRLFs around each inner delimiter, so each
 							// part begins with its own header lines. The preamble before the first
-							// delimiter is skipped by intMailHeaderEnd.
-							this.mstrPartMessageArray = objRegex1.Split(strMessageBody);
+							// delimiter is skipped by intPartsStart.
+							this.mstrPartMessageArray = objPartRegex.Split(strMessageBody);
 							int intMailCount = this.mstrPartMessageArray.Length;
 							bool blnIsFound = false;
 							this.mclsPartMessageReaderArray = new AstMailMessageReader[intMailCount];
