@@ -674,10 +674,9 @@ namespace Alleza.Mail
 				string strFileName=System.IO.Path.GetFileName(filePath);
 				strFileName=AstMailMessageAnalyzeTool.ConvertToEncodedHeader(strFileName,fileNameEncoding);
 
-				AstTransferEncodingType tran=transferEncoding;
 				// Only base64 produces a part. Any other transfer encoding, or a missing file
 				// (empty conversion), adds nothing.
-				switch(tran)
+				switch(transferEncoding)
 				{
 					case AstTransferEncodingType.base64:
 						// The filename parameter is on a folded continuation line, which is marked
