@@ -199,7 +199,7 @@ namespace GuardExpress
 
 			//NIC_DEVICE
 			IniFile.GetPrivateProfileString( sec, "NIC_DEVICE", "", sbuf, (uint)sbuf.Capacity, fname);
-			m_network.m_NicDevice = sbuf.ToString();;
+			m_network.m_NicDevice = sbuf.ToString();
 
 			//PRO_xxx
 			ret = (int)IniFile.GetPrivateProfileInt( sec, "PRO_HTTP", 0, fname);
@@ -216,9 +216,7 @@ namespace GuardExpress
 
 			//NET_ADRxx
 			IniFile.GetPrivateProfileString( sec, "NET_ADR1", "0,192.168.1.0,192.168.1.255", sbuf, (uint)sbuf.Capacity, fname);
-			string wk = sbuf.ToString();
-			char[] cc = new char[]{','};
-			rep = wk.Split(cc);
+			rep = sbuf.ToString().Split(new char[]{','});
 			// Only the exact text "0" means off; any other flag text, including blank, reads as
 			// on.
 			m_network.m_AdrFlg1 = (rep[0] == "0") ? false : true;
@@ -226,25 +224,19 @@ namespace GuardExpress
 			m_network.m_AdrTo1 = rep[2];
 
 			IniFile.GetPrivateProfileString( sec, "NET_ADR2", "0,192.168.2.0,192.168.2.255", sbuf, (uint)sbuf.Capacity, fname);
-			string wk2 = sbuf.ToString();
-			char[] cc2 = new char[]{','};
-			rep = wk2.Split(cc2);
+			rep = sbuf.ToString().Split(new char[]{','});
 			m_network.m_AdrFlg2 = (rep[0] == "0") ? false : true;
 			m_network.m_AdrFrom2 = rep[1];
 			m_network.m_AdrTo2 = rep[2];
 
 			IniFile.GetPrivateProfileString( sec, "NET_ADR3", "0,192.168.3.0,192.168.3.255", sbuf, (uint)sbuf.Capacity, fname);
-			string wk3 = sbuf.ToString();
-			char[] cc3 = new char[]{','};
-			rep = wk3.Split(cc3);
+			rep = sbuf.ToString().Split(new char[]{','});
 			m_network.m_AdrFlg3 = (rep[0] == "0") ? false : true;
 			m_network.m_AdrFrom3 = rep[1];
 			m_network.m_AdrTo3 = rep[2];
 
 			IniFile.GetPrivateProfileString( sec, "NET_ADR4", "0,192.168.4.0,192.168.4.255", sbuf, (uint)sbuf.Capacity, fname);
-			string wk4 = sbuf.ToString();
-			char[] cc4 = new char[]{','};
-			rep = wk4.Split(cc4);
+			rep = sbuf.ToString().Split(new char[]{','});
 			m_network.m_AdrFlg4 = (rep[0] == "0") ? false : true;
 			m_network.m_AdrFrom4 = rep[1];
 			m_network.m_AdrTo4 = rep[2];
@@ -279,16 +271,12 @@ namespace GuardExpress
 			// Each value is "first,second", e.g. "80,81" gives 80 and 81; a value with no comma
 			// throws on rep[1].
 			IniFile.GetPrivateProfileString( sec, "HTTP", "80,81", sbuf, (uint)sbuf.Capacity, fname);
-			string wk = sbuf.ToString();
-			char[] cc = new char[]{','};
-			rep = wk.Split(cc);
+			rep = sbuf.ToString().Split(new char[]{','});
 			m_port.m_Http1 = LIB.ToInt(rep[0]);
 			m_port.m_Http2 = LIB.ToInt(rep[1]);
 
 			IniFile.GetPrivateProfileString( sec, "SMTP", "25,587", sbuf, (uint)sbuf.Capacity, fname);
-			string wk2 = sbuf.ToString();
-			char[] cc2 = new char[]{','};
-			rep = wk2.Split(cc2);
+			rep = sbuf.ToString().Split(new char[]{','});
 			m_port.m_Smtp1 = LIB.ToInt(rep[0]);
 			m_port.m_Smtp2 = LIB.ToInt(rep[1]);
 
@@ -374,10 +362,10 @@ namespace GuardExpress
 
 			// Default folders sit under the work folder, e.g. WORK_DIR\CACHE and WORK_DIR\LOGROOT.
 			IniFile.GetPrivateProfileString( sec, "CACHE_DIR", Define.WORK_DIR + "\\CACHE", sbuf, (uint)sbuf.Capacity, fname);
-			m_folder.m_CacheDir = sbuf.ToString();;
+			m_folder.m_CacheDir = sbuf.ToString();
 
 			IniFile.GetPrivateProfileString( sec, "LOG_DIR", Define.WORK_DIR + "\\LOGROOT", sbuf, (uint)sbuf.Capacity, fname);
-			m_folder.m_LogDir = sbuf.ToString();;
+			m_folder.m_LogDir = sbuf.ToString();
 
 			ret = (int)IniFile.GetPrivateProfileInt( sec, "SCAN_FLG1", 0, fname);
 			m_folder.m_ScanFlg1 = (ret == 0) ? false : true;
@@ -427,7 +415,7 @@ namespace GuardExpress
 			sec = "MAILLOG";
 
 			IniFile.GetPrivateProfileString( sec, "SEND_ADR", "", sbuf, (uint)sbuf.Capacity, fname);
-			m_maillog.m_SendAdr = sbuf.ToString();;
+			m_maillog.m_SendAdr = sbuf.ToString();
 
 			// Keywords and files each have their own count key and their own numbered key series,
 			// KEYWDnn and FILEnn.
@@ -479,23 +467,23 @@ namespace GuardExpress
 			sec = "SMTP";
 
 			IniFile.GetPrivateProfileString( sec, "SERVER", "", sbuf, (uint)sbuf.Capacity, fname);
-			m_mailsend.m_Server = sbuf.ToString();;
+			m_mailsend.m_Server = sbuf.ToString();
 
 			IniFile.GetPrivateProfileString( sec, "FROM", "", sbuf, (uint)sbuf.Capacity, fname);
-			m_mailsend.m_From = sbuf.ToString();;
+			m_mailsend.m_From = sbuf.ToString();
 
 			// The port defaults to 25 when the PORT key is absent.
 			m_mailsend.m_Port = (int)IniFile.GetPrivateProfileInt( sec, "PORT", 25, fname);
 
 			ret = (int)IniFile.GetPrivateProfileInt( sec, "AUTH", 0, fname);
-			m_mailsend.m_Auth = (ret == 0) ? false : true;;
+			m_mailsend.m_Auth = (ret == 0) ? false : true;
 
 			IniFile.GetPrivateProfileString( sec, "USER", "", sbuf, (uint)sbuf.Capacity, fname);
-			m_mailsend.m_User = sbuf.ToString();;
+			m_mailsend.m_User = sbuf.ToString();
 
 			// The password is read as plain text from the INI file.
 			IniFile.GetPrivateProfileString( sec, "PASS", "", sbuf, (uint)sbuf.Capacity, fname);
-			m_mailsend.m_Pass = sbuf.ToString();;
+			m_mailsend.m_Pass = sbuf.ToString();
 		}
 		
         /// <summary>
