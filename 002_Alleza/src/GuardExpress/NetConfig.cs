@@ -544,7 +544,7 @@ namespace GuardExpress
 			if(this.cbIpAdr.SelectedItem != null){
 				// This only runs when a device is selected, so an empty drop-down keeps the
 				// previously stored device.
-				m_main.pSys.m_network.m_NicDevice = (string)(this.cbIpAdr.SelectedItem.ToString());
+				m_main.pSys.m_network.m_NicDevice = this.cbIpAdr.SelectedItem.ToString();
 			}
 			m_main.pSys.m_network.m_ProHTTP   = this.chkHTTP.Checked;
 			m_main.pSys.m_network.m_ProPOP3   = this.chkPOP3.Checked;
