@@ -24,7 +24,7 @@ namespace SysLog
 		/// <summary>
 		/// Filename prefix; null means no prefix and no dash.
 		/// </summary>
-		static private string PRIFIX = null;
+		static private string PREFIX = null;
 
 		/// <summary>ログメッセージ用配列</summary>
 		static private ArrayList arr_log = new ArrayList();
@@ -37,7 +37,7 @@ namespace SysLog
 		/// </summary>
 		static public void Init(bool log_flg, string log_path,int log_interval,string pfx)
 		{
-			PRIFIX = pfx;
+			PREFIX = pfx;
 			Init(log_flg, log_path,log_interval);
 		}
 
@@ -123,9 +123,9 @@ namespace SysLog
 				day = System.DateTime.Now.ToString("dd");
 
 				//ファイル名作成
-				if(PRIFIX != null)
+				if(PREFIX != null)
 				{
-					LOG_FILE = LOG_DIR + "\\" + PRIFIX + "-" + year + "-" + month + "-" + day + ".log";
+					LOG_FILE = LOG_DIR + "\\" + PREFIX + "-" + year + "-" + month + "-" + day + ".log";
 				}
 				else
 				{
