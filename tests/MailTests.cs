@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The mail jobs. Sending and receiving talk to the local Postfix (127.0.0.1:2525) and Dovecot
+	/// Alleza.Mail. Sending and receiving talk to the local Postfix (127.0.0.1:2525) and Dovecot
 	/// (127.0.0.1:11110) that scripts/mail-servers.sh starts; each test leaves the mailboxes empty.
 	/// </summary>
 	public class MailTests : IDisposable
